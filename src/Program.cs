@@ -1,0 +1,17 @@
+using static System.Console;
+
+namespace Змейка
+{
+    class Program
+    {
+        public static void Main()
+        {
+            Title = "Snake";//Название окна
+            ForegroundColor = ConsoleColor.DarkYellow; //Цвет символов
+            // The menus use width 40; Game narrows the window to 20 for the field.
+            WindowWidth = 40;//Размер поля
+            Snake snake = new();
+            snake.Game();
+        }
+    }
+}
