@@ -9,7 +9,7 @@ namespace Змейка
             Title = "Snake";//Название окна
             ForegroundColor = ConsoleColor.DarkYellow; //Цвет символов
             // The menus use width 40; Game narrows the window to 20 for the field.
-            WindowWidth = 40;//Размер поля
+            if (OperatingSystem.IsWindows()) WindowWidth = 40;//Размер поля
             Snake snake = new();
             snake.Game();
         }

@@ -58,6 +58,7 @@ namespace Змейка
             // score is always score-1.
             score = 1;
             snake[0] = 240;
+            direction = Movement.DOWN;
 
             WriteLine("Выбирите скорость");
             WriteLine("3 - медленно | 2 - средне | 1 - быстро");
@@ -98,7 +99,7 @@ namespace Змейка
             guide = 1;
             WriteLine("Нажмите чтобы начать игру");
             keyInfo = ReadKey(true);//Ожидаем нажатия кнопок
-            WindowWidth = 20;//Ширина окна под игровое поле
+            if (OperatingSystem.IsWindows()) WindowWidth = 20;//Ширина окна под игровое поле
             // Every cell is reset to a space. Cells past 486 stay blank so that reads beyond the
             // drawn field are not null.
             for (int a = 0; a < 505; a++)
@@ -124,7 +125,7 @@ namespace Змейка
                 }
                 if (keyInfo.Key == ConsoleKey.R)//R для форсированной перезагрузки
                 {
-                    WindowWidth = 40;//Размер игрового поля переделал на старый
+                    if (OperatingSystem.IsWindows()) WindowWidth = 40;//Размер игрового поля переделал на старый
                     Clear();//Полная очистка 
                     for (int a = 0; a < 505; a++)
                     {
@@ -132,8 +133,7 @@ namespace Змейка
                     }
                     score = 1;
                     i = 240;
-                    // A restart calls Game recursively. The same object keeps its direction, trail
-                    // and field state.
+                    // A restart calls Game recursively, which resets the direction, score and field.
                     Game();
                 }
                 // Only cells 0..486 are checked for a wall hit at the bottom. The body is marked
@@ -153,24 +153,21 @@ namespace Змейка
                     WriteLine($"### Ваш счёт: {score - 1} ####");
                     Sleep(2500);
                     Clear();
-                    WindowWidth = 40;
+                    if (OperatingSystem.IsWindows()) WindowWidth = 40;
                     WriteLine($"### Лучший счёт: {max} ####");
                     WriteLine("\nНажмите R что бы начать сначала \nИли Esсape чтобы выйти");
                     ConsoleKeyInfo key;
                     do
                     {
-                        // This loop reads two keys per pass, and only the second one is tested for
-                        // Escape.
                         key = ReadKey();
                         if (key.Key == ConsoleKey.R)//R чтобы закинуть в начало
                         {
                             Clear();
                             Game();
                         }
-                        key = ReadKey();
                     }
                     while (key.Key != ConsoleKey.Escape);//Escape чтобы выйти
-                    return;
+                    Environment.Exit(0);
                 }
                 Clear();//Очистка перед перерисовкой
                 WriteLine("####################");//Верхняя граница поля
@@ -247,7 +244,7 @@ namespace Змейка
                         WriteLine($"### Ваш счёт: 0 ####");
                         Sleep(2500);
                         Clear();
-                        WindowWidth = 40;
+                        if (OperatingSystem.IsWindows()) WindowWidth = 40;
                         WriteLine($"### Лучший счёт: {max} ####");
                         WriteLine("\nНажмите R что бы начать сначала \nИли Esсape чтобы выйти");
                         ConsoleKeyInfo key;
@@ -259,10 +256,9 @@ namespace Змейка
                                 Clear();
                                 Game();
                             }
-                            key = ReadKey();
                         }
                         while(key.Key != ConsoleKey.Escape);
-                        return;
+                        Environment.Exit(0);
 
                     }
                 }
