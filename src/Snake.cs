@@ -121,7 +121,7 @@ namespace Змейка
                 Move(b);//Создаём для него перемещение
                 if (keyInfo.Key == ConsoleKey.Escape)//Esc - пауза
                 {
-                    ReadKey();
+                    keyInfo = ReadKey();
                 }
                 if (keyInfo.Key == ConsoleKey.R)//R для форсированной перезагрузки
                 {
@@ -136,10 +136,10 @@ namespace Змейка
                     // A restart calls Game recursively, which resets the direction, score and field.
                     Game();
                 }
-                // Only cells 0..486 are checked for a wall hit at the bottom. The body is marked
-                // "o" before the head moves, so the head landing on an "o" means it ran into
-                // itself.
-                if (snake[0] >= 487 || b[snake[0]] == "o")//Проигрыши
+                // Cells from 486 on lie below the field, so reaching one is a wall hit at the bottom.
+                // The body is marked "o" before the head moves, so the head landing on an "o" means it
+                // ran into itself.
+                if (snake[0] >= 486 || b[snake[0]] == "o")//Проигрыши
                 {
                     if (score > max)//Если максимум меньше score
                     {
@@ -187,95 +187,98 @@ namespace Змейка
         }
         void Move(string[] b)//Перемещение
         {
-            if (direction != Movement.RIGHT)//А
+            // A move up from the top row, or left from cell 0, gives a negative index. The resulting
+            // exception is treated as a loss.
+            try
             {
-                // Pressing the opposite key keeps the current direction instead of reversing. The
-                // outer check blocks turning straight back into the body.
-                if ((keyInfo.Key == ConsoleKey.A) || ((keyInfo.Key == ConsoleKey.D) && ((direction == Movement.LEFT))))
+                if (direction != Movement.RIGHT)//А
                 {
-                    direction = Movement.LEFT;
-                    b[i - 1] = "<";
-                    // The body cells come from the previous positions in snake[0..score-2], drawn
-                    // before the shift. A body of score-1 cells follows the head.
-                    for (int a = 1; a < score; a++)
-                        b[snake[a - 1]] = "o";
-                    i--;
-                    // This shifts the first score entries of the trail one slot up, moving from
-                    // the end toward the start. For example, with score 3: snake[3]=snake[2], then
-                    // snake[2]=snake[1], then snake[1]=snake[0]. The head is written into slot 0
-                    // afterwards.
-                    for (int t = snake.Length; t > snake.Length - score; t--)
-                        snake[t - snake.Length + score] = snake[t - snake.Length - 1 + score];
-                    snake[0] = i;
+                    // Pressing the opposite key keeps the current direction instead of reversing. The
+                    // outer check blocks turning straight back into the body.
+                    if ((keyInfo.Key == ConsoleKey.A) || ((keyInfo.Key == ConsoleKey.D) && ((direction == Movement.LEFT))))
+                    {
+                        direction = Movement.LEFT;
+                        b[i - 1] = "<";
+                        // The body cells come from the previous positions in snake[0..score-2], drawn
+                        // before the shift. A body of score-1 cells follows the head.
+                        for (int a = 1; a < score; a++)
+                            b[snake[a - 1]] = "o";
+                        i--;
+                        // This shifts the first score entries of the trail one slot up, moving from
+                        // the end toward the start. For example, with score 3: snake[3]=snake[2], then
+                        // snake[2]=snake[1], then snake[1]=snake[0]. The head is written into slot 0
+                        // afterwards.
+                        for (int t = snake.Length; t > snake.Length - score; t--)
+                            snake[t - snake.Length + score] = snake[t - snake.Length - 1 + score];
+                        snake[0] = i;
+                    }
                 }
-            }
-            if (direction != Movement.LEFT)//D
-            {
-                if ((keyInfo.Key == ConsoleKey.D) || ((keyInfo.Key == ConsoleKey.A) && ((direction == Movement.RIGHT))))
+                if (direction != Movement.LEFT)//D
                 {
-                    direction = Movement.RIGHT;
-                    b[i + 1] = ">";
-                    for (int a = 1; a < score; a++)
-                        b[snake[a - 1]] = "o";
-                    i++;
-                    for (int t = snake.Length; t > snake.Length - score; t--)
-                        snake[t - snake.Length + score] = snake[t - snake.Length - 1 + score];
-                    snake[0] = i;
+                    if ((keyInfo.Key == ConsoleKey.D) || ((keyInfo.Key == ConsoleKey.A) && ((direction == Movement.RIGHT))))
+                    {
+                        direction = Movement.RIGHT;
+                        b[i + 1] = ">";
+                        for (int a = 1; a < score; a++)
+                            b[snake[a - 1]] = "o";
+                        i++;
+                        for (int t = snake.Length; t > snake.Length - score; t--)
+                            snake[t - snake.Length + score] = snake[t - snake.Length - 1 + score];
+                        snake[0] = i;
+                    }
                 }
-            }
-            if (direction != Movement.DOWN)//W
-            {
-                if ((keyInfo.Key == ConsoleKey.W) || ((keyInfo.Key == ConsoleKey.S) && ((direction == Movement.UP))))
+                if (direction != Movement.DOWN)//W
                 {
-                    direction = Movement.UP;
-                    // A move up from the top row gives a negative index. The resulting exception
-                    // is treated as a loss.
-                    try { b[i - 18] = "^";
+                    if ((keyInfo.Key == ConsoleKey.W) || ((keyInfo.Key == ConsoleKey.S) && ((direction == Movement.UP))))
+                    {
+                        direction = Movement.UP;
+                        b[i - 18] = "^";
                         for (int a = 1; a < score; a++)
                             b[snake[a - 1]] = "o";
                         i -= 18;
                         for (int t = snake.Length; t > snake.Length - score; t--)
                             snake[t - snake.Length + score] = snake[t - snake.Length - 1 + score];
-                        snake[0] = i; }
-                    catch
+                        snake[0] = i;
+                    }
+                }
+                if (direction != Movement.UP)//S
+                {
+                    if ((keyInfo.Key == ConsoleKey.S) || ((keyInfo.Key == ConsoleKey.W) && ((direction == Movement.DOWN))))
                     {
-                        WriteLine("####################");
-                        WriteLine("#### GAME LOOSE ####");
-                        WriteLine($"### Ваш счёт: 0 ####");
-                        Sleep(2500);
-                        Clear();
-                        if (OperatingSystem.IsWindows()) WindowWidth = 40;
-                        WriteLine($"### Лучший счёт: {max} ####");
-                        WriteLine("\nНажмите R что бы начать сначала \nИли Esсape чтобы выйти");
-                        ConsoleKeyInfo key;
-                        do
-                        {
-                            key = ReadKey();
-                            if(key.Key == ConsoleKey.R)
-                            {
-                                Clear();
-                                Game();
-                            }
-                        }
-                        while(key.Key != ConsoleKey.Escape);
-                        Environment.Exit(0);
-
+                        direction = Movement.DOWN;                        
+                        b[i + 18] = "v";
+                        for (int a = 1; a < score; a++)
+                            b[snake[a - 1]] = "o";
+                        i += 18;
+                        for (int t = snake.Length; t > snake.Length - score; t--)
+                            snake[t - snake.Length + score] = snake[t - snake.Length - 1 + score];
+                        snake[0] = i;
                     }
                 }
             }
-            if (direction != Movement.UP)//S
+            catch
             {
-                if ((keyInfo.Key == ConsoleKey.S) || ((keyInfo.Key == ConsoleKey.W) && ((direction == Movement.DOWN))))
+                WriteLine("####################");
+                WriteLine("#### GAME LOOSE ####");
+                WriteLine($"### Ваш счёт: 0 ####");
+                Sleep(2500);
+                Clear();
+                if (OperatingSystem.IsWindows()) WindowWidth = 40;
+                WriteLine($"### Лучший счёт: {max} ####");
+                WriteLine("\nНажмите R что бы начать сначала \nИли Esсape чтобы выйти");
+                ConsoleKeyInfo key;
+                do
                 {
-                    direction = Movement.DOWN;                        
-                    b[i + 18] = "v";
-                    for (int a = 1; a < score; a++)
-                        b[snake[a - 1]] = "o";
-                    i += 18;
-                    for (int t = snake.Length; t > snake.Length - score; t--)
-                        snake[t - snake.Length + score] = snake[t - snake.Length - 1 + score];
-                    snake[0] = i;
+                    key = ReadKey();
+                    if(key.Key == ConsoleKey.R)
+                    {
+                        Clear();
+                        Game();
+                    }
                 }
+                while(key.Key != ConsoleKey.Escape);
+                Environment.Exit(0);
+
             }
         }
         void Eat(string[] b)

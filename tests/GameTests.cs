@@ -114,5 +114,31 @@ namespace Змейка.Tests
             string screen = t.WaitFor(s => Terminal.Cell(s, '>') >= start + 3);
             Assert.Equal(-1, Terminal.Cell(screen, '<'));
         }
+
+        [Fact]
+        public void EscPausesAndOneKeyGoesOn()
+        {
+            using var t = new Terminal();
+            t.StartGame("3");
+            t.Keys("d");
+            t.WaitFor(s => Terminal.Cell(s, '>') >= 0);
+            t.Keys("Escape");
+            Thread.Sleep(500);
+            int paused = Terminal.Cell(t.Screen(), '>');
+            Assert.True(paused >= 0);
+            Thread.Sleep(1000);
+            Assert.Equal(paused, Terminal.Cell(t.Screen(), '>'));
+            t.Keys("s");
+            t.WaitFor(s => Terminal.Cell(s, 'v') > paused, 5);
+        }
+
+        [Fact]
+        public void LeavingCellZeroToTheLeftEndsInGameLoose()
+        {
+            using var t = new Terminal();
+            t.StartGame("1");
+            t.Keys("a");
+            t.WaitFor("GAME LOOSE", 60);
+        }
     }
 }
