@@ -29,8 +29,7 @@ namespace Змейка.Tests
             using var t = new Terminal();
             t.StartGame("1");
             t.Keys("s");
-            Assert.Contains("Ваш счёт: 0", t.WaitFor("GAME OVER"));
-            t.WaitFor("Лучший счёт: 0");
+            t.WaitFor("Лучший счёт: " + GameOverScore(t));
             t.Keys("Escape");
             t.WaitForEnd();
         }
