@@ -285,6 +285,8 @@ namespace Змейка
         {
             // The apple cell is picked from 1..485. Cell 0 and cell 486 are never chosen.
             int ass = map.Next(1, 486);//Случайная клетка для яблока
+            while (kount == 0 && b[ass] != " ")//Яблоко только на пустую клетку, не на змейку
+                ass = map.Next(1, 486);
             l = 0;
             if (kount == 0)
                 b[ass] = "о";//Яблоко, отличается от тела змейки "o"
