@@ -12,7 +12,7 @@ namespace Змейка
         private string[] b = new string[505];//Ширина игрового поля
         private string[] obj = new string[1];//Объекты игрового поля
         private int[] snake = new int[486];//Ширина змейки игрового поля
-        private int kount, score, max, m, l, i, guide;
+        private int applePlaced, score, max, m, appleLeft, i, guide;
         private Random map = new Random();//Для зёрнышка игрового поля
         private string dirP = @"bin";//Папка с игровыми настройками
         private string file = @"bin/Score.txt";//Для сохранения счёта
@@ -53,7 +53,7 @@ namespace Змейка
             scR.Close();//Чистка
             // Cell 240 is row 13, column 6 (240 = 13*18 + 6), near the middle of the field.
             i = 240;
-            kount = 0;
+            applePlaced = 0;
             // The score starts at 1 so that the loops in Move draw no body at first. The shown
             // score is always score-1.
             score = 1;
@@ -284,15 +284,15 @@ namespace Змейка
         void Eat(string[] b)
         {
             // The apple cell is picked from 1..485. Cell 0 and cell 486 are never chosen.
-            int ass = map.Next(1, 486);//Случайная клетка для яблока
-            while (kount == 0 && b[ass] != " ")//Яблоко только на пустую клетку, не на змейку
-                ass = map.Next(1, 486);
-            l = 0;
-            if (kount == 0)
-                b[ass] = "о";//Яблоко, отличается от тела змейки "o"
-            // kount 0 means an apple must be placed. It is set back to 0 only after the apple is
+            int apple = map.Next(1, 486);//Случайная клетка для яблока
+            while (applePlaced == 0 && b[apple] != " ")//Яблоко только на пустую клетку, не на змейку
+                apple = map.Next(1, 486);
+            appleLeft = 0;
+            if (applePlaced == 0)
+                b[apple] = "о";//Яблоко, отличается от тела змейки "o"
+            // applePlaced 0 means an apple must be placed. It is set back to 0 only after the apple is
             // eaten.
-            kount = 1;
+            applePlaced = 1;
             for (int a = 0; a <= 486; a++)//Проход по полю
             {
                 if (((b[a] == "v")) || (b[a] == ">") || (b[a] == "<") || (b[a] == "^") || (b[a]=="o"))
@@ -300,12 +300,12 @@ namespace Змейка
                 // If no Cyrillic "о" is left after the sweep, the head has overwritten the apple
                 // cell, which counts as eaten.
                 if (b[a] == "о")//Яблоко на поле
-                    l = 1;//Яблоко ещё не съедено
+                    appleLeft = 1;//Яблоко ещё не съедено
             }
-            if (l == 0)
+            if (appleLeft == 0)
             {
                 score++;//Яблоко съедено
-                kount = 0;//Нужно новое яблоко
+                applePlaced = 0;//Нужно новое яблоко
             }
         }
     }
