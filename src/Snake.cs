@@ -9,11 +9,11 @@ namespace Змейка
     class Snake
     {
         private Movement direction = Movement.DOWN;//Направление змейки
-        private string[] b = new string[505];//Ширина игрового поля
+        private string[] field = new string[505];//Ширина игрового поля
         private string[] obj = new string[1];//Объекты игрового поля
         private int[] snake = new int[486];//Ширина змейки игрового поля
-        private int applePlaced, score, max, m, appleLeft, i, guide;
-        private Random map = new Random();//Для зёрнышка игрового поля
+        private int applePlaced, score, max, rowStart, appleLeft, head, guide;
+        private Random random = new Random();//Для зёрнышка игрового поля
         private string dirP = @"bin";//Папка с игровыми настройками
         private string file = @"bin/Score.txt";//Для сохранения счёта
         private string load = Path.Combine(Directory.GetCurrentDirectory(),@"bin/Score.txt");//load-путь к файлу со счётом
@@ -52,7 +52,7 @@ namespace Змейка
             max = Convert.ToInt32(scR.ReadLine());//Считывает лучший счёт из файла
             scR.Close();//Чистка
             // Cell 240 is row 13, column 6 (240 = 13*18 + 6), near the middle of the field.
-            i = 240;
+            head = 240;
             applePlaced = 0;
             // The score starts at 1 so that the loops in Move draw no body at first. The shown
             // score is always score-1.
@@ -104,7 +104,7 @@ namespace Змейка
             // drawn field are not null.
             for (int a = 0; a < 505; a++)
             {
-                b[a] = " ";//Пустая клетка поля
+                field[a] = " ";//Пустая клетка поля
             }
             do
             {
@@ -117,8 +117,8 @@ namespace Змейка
                 // Eat first clears every snake glyph from the field, and then Move redraws the
                 // head and body. Swapping these two calls would erase the frame that was just
                 // drawn.
-                Eat(b);//Создаём яблоки для змейки                
-                Move(b);//Создаём для него перемещение
+                Eat(field);//Создаём яблоки для змейки                
+                Move(field);//Создаём для него перемещение
                 if (keyInfo.Key == ConsoleKey.Escape)//Esc - пауза
                 {
                     keyInfo = ReadKey();
@@ -129,17 +129,17 @@ namespace Змейка
                     Clear();//Полная очистка 
                     for (int a = 0; a < 505; a++)
                     {
-                        b[a] = " ";
+                        field[a] = " ";
                     }
                     score = 1;
-                    i = 240;
+                    head = 240;
                     // A restart calls Game recursively, which resets the direction, score and field.
                     Game();
                 }
                 // Cells from 486 on lie below the field, so reaching one is a wall hit at the bottom.
                 // The body is marked "o" before the head moves, so the head landing on an "o" means it
                 // ran into itself.
-                if (snake[0] >= 486 || b[snake[0]] == "o")//Проигрыши
+                if (snake[0] >= 486 || field[snake[0]] == "o")//Проигрыши
                 {
                     if (score > max)//Если максимум меньше score
                     {
@@ -174,18 +174,18 @@ namespace Змейка
                 for (int a = 0; a < 27; a++)
                 {
                     // The field is 27 rows of 18 cells stored row by row, so cell = row*18 +
-                    // column. Each row is drawn from m, which advances 18 per row and resets to 0
+                    // column. Each row is drawn from rowStart, which advances 18 per row and resets to 0
                     // after the frame.
-                    WriteLine($"#{b[m]}{b[m + 1]}{b[m + 2]}{b[m + 3]}{b[m + 4]}{b[m + 5]}{b[m + 6]}{b[m + 7]}{b[m + 8]}{b[m + 9]}{b[m + 10]}{b[m + 11]}{b[m + 12]}{b[m + 13]}{b[m + 14]}{b[m + 15]}{b[m + 16]}{b[m + 17]}#");
-                    m = m + 18;
+                    WriteLine($"#{field[rowStart]}{field[rowStart + 1]}{field[rowStart + 2]}{field[rowStart + 3]}{field[rowStart + 4]}{field[rowStart + 5]}{field[rowStart + 6]}{field[rowStart + 7]}{field[rowStart + 8]}{field[rowStart + 9]}{field[rowStart + 10]}{field[rowStart + 11]}{field[rowStart + 12]}{field[rowStart + 13]}{field[rowStart + 14]}{field[rowStart + 15]}{field[rowStart + 16]}{field[rowStart + 17]}#");
+                    rowStart = rowStart + 18;
                 }
                 WriteLine($"### Ваш счёт: {score - 1} ####");//Вывод нашего счёта на экран
                 Sleep(speed);
-                m = 0;
+                rowStart = 0;
             }
             while (score < snake.Length - 1);
         }
-        void Move(string[] b)//Перемещение
+        void Move(string[] field)//Перемещение
         {
             // A move up from the top row, or left from cell 0, gives a negative index. The resulting
             // exception is treated as a loss.
@@ -198,19 +198,19 @@ namespace Змейка
                     if ((keyInfo.Key == ConsoleKey.A) || ((keyInfo.Key == ConsoleKey.D) && ((direction == Movement.LEFT))))
                     {
                         direction = Movement.LEFT;
-                        b[i - 1] = "<";
+                        field[head - 1] = "<";
                         // The body cells come from the previous positions in snake[0..score-2], drawn
                         // before the shift. A body of score-1 cells follows the head.
                         for (int a = 1; a < score; a++)
-                            b[snake[a - 1]] = "o";
-                        i--;
+                            field[snake[a - 1]] = "o";
+                        head--;
                         // This shifts the first score entries of the trail one slot up, moving from
                         // the end toward the start. For example, with score 3: snake[3]=snake[2], then
                         // snake[2]=snake[1], then snake[1]=snake[0]. The head is written into slot 0
                         // afterwards.
                         for (int t = snake.Length; t > snake.Length - score; t--)
                             snake[t - snake.Length + score] = snake[t - snake.Length - 1 + score];
-                        snake[0] = i;
+                        snake[0] = head;
                     }
                 }
                 if (direction != Movement.LEFT)//D
@@ -218,13 +218,13 @@ namespace Змейка
                     if ((keyInfo.Key == ConsoleKey.D) || ((keyInfo.Key == ConsoleKey.A) && ((direction == Movement.RIGHT))))
                     {
                         direction = Movement.RIGHT;
-                        b[i + 1] = ">";
+                        field[head + 1] = ">";
                         for (int a = 1; a < score; a++)
-                            b[snake[a - 1]] = "o";
-                        i++;
+                            field[snake[a - 1]] = "o";
+                        head++;
                         for (int t = snake.Length; t > snake.Length - score; t--)
                             snake[t - snake.Length + score] = snake[t - snake.Length - 1 + score];
-                        snake[0] = i;
+                        snake[0] = head;
                     }
                 }
                 if (direction != Movement.DOWN)//W
@@ -232,13 +232,13 @@ namespace Змейка
                     if ((keyInfo.Key == ConsoleKey.W) || ((keyInfo.Key == ConsoleKey.S) && ((direction == Movement.UP))))
                     {
                         direction = Movement.UP;
-                        b[i - 18] = "^";
+                        field[head - 18] = "^";
                         for (int a = 1; a < score; a++)
-                            b[snake[a - 1]] = "o";
-                        i -= 18;
+                            field[snake[a - 1]] = "o";
+                        head -= 18;
                         for (int t = snake.Length; t > snake.Length - score; t--)
                             snake[t - snake.Length + score] = snake[t - snake.Length - 1 + score];
-                        snake[0] = i;
+                        snake[0] = head;
                     }
                 }
                 if (direction != Movement.UP)//S
@@ -246,13 +246,13 @@ namespace Змейка
                     if ((keyInfo.Key == ConsoleKey.S) || ((keyInfo.Key == ConsoleKey.W) && ((direction == Movement.DOWN))))
                     {
                         direction = Movement.DOWN;                        
-                        b[i + 18] = "v";
+                        field[head + 18] = "v";
                         for (int a = 1; a < score; a++)
-                            b[snake[a - 1]] = "o";
-                        i += 18;
+                            field[snake[a - 1]] = "o";
+                        head += 18;
                         for (int t = snake.Length; t > snake.Length - score; t--)
                             snake[t - snake.Length + score] = snake[t - snake.Length - 1 + score];
-                        snake[0] = i;
+                        snake[0] = head;
                     }
                 }
             }
@@ -281,25 +281,25 @@ namespace Змейка
 
             }
         }
-        void Eat(string[] b)
+        void Eat(string[] field)
         {
             // The apple cell is picked from 1..485. Cell 0 and cell 486 are never chosen.
-            int apple = map.Next(1, 486);//Случайная клетка для яблока
-            while (applePlaced == 0 && b[apple] != " ")//Яблоко только на пустую клетку, не на змейку
-                apple = map.Next(1, 486);
+            int apple = random.Next(1, 486);//Случайная клетка для яблока
+            while (applePlaced == 0 && field[apple] != " ")//Яблоко только на пустую клетку, не на змейку
+                apple = random.Next(1, 486);
             appleLeft = 0;
             if (applePlaced == 0)
-                b[apple] = "о";//Яблоко, отличается от тела змейки "o"
+                field[apple] = "о";//Яблоко, отличается от тела змейки "o"
             // applePlaced 0 means an apple must be placed. It is set back to 0 only after the apple is
             // eaten.
             applePlaced = 1;
             for (int a = 0; a <= 486; a++)//Проход по полю
             {
-                if (((b[a] == "v")) || (b[a] == ">") || (b[a] == "<") || (b[a] == "^") || (b[a]=="o"))
-                    b[a] = " ";//Стираем змейку перед перерисовкой
+                if (((field[a] == "v")) || (field[a] == ">") || (field[a] == "<") || (field[a] == "^") || (field[a]=="o"))
+                    field[a] = " ";//Стираем змейку перед перерисовкой
                 // If no Cyrillic "о" is left after the sweep, the head has overwritten the apple
                 // cell, which counts as eaten.
-                if (b[a] == "о")//Яблоко на поле
+                if (field[a] == "о")//Яблоко на поле
                     appleLeft = 1;//Яблоко ещё не съедено
             }
             if (appleLeft == 0)
