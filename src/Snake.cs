@@ -28,11 +28,11 @@ namespace Змейка
         public void Game()
         {
             // A missing folder or file triggers creating a score file that holds "0". This way the
-            // read at line 70 always finds a number.
+            // read of the best score below always finds a number.
             if (!Directory.Exists(dirP) || !File.Exists(file))//Есть ли тут что-то мне интересное?
             {
                 Directory.CreateDirectory(dirP);//Создаю новую папку
-                filestream = new FileStream("bin/Score.txt", FileMode.Create);//Файловый поток
+                filestream = new FileStream(file, FileMode.Create);//Файловый поток
                 scR = new StreamReader(filestream);//Создаю "вирт.канал" между коидом и файлом
                 StreamWriter scBuf = new StreamWriter(filestream);//Конструктор в файл
                 scBuf.Write("0");//Записываю в файл 0
@@ -102,7 +102,7 @@ namespace Змейка
             if (OperatingSystem.IsWindows()) WindowWidth = 20;//Ширина окна под игровое поле
             // Every cell is reset to a space. Cells past 486 stay blank so that reads beyond the
             // drawn field are not null.
-            for (int a = 0; a < 505; a++)
+            for (int a = 0; a < field.Length; a++)
             {
                 field[a] = " ";//Пустая клетка поля
             }
@@ -127,7 +127,7 @@ namespace Змейка
                 {
                     if (OperatingSystem.IsWindows()) WindowWidth = 40;//Размер игрового поля переделал на старый
                     Clear();//Полная очистка 
-                    for (int a = 0; a < 505; a++)
+                    for (int a = 0; a < field.Length; a++)
                     {
                         field[a] = " ";
                     }
@@ -144,9 +144,9 @@ namespace Змейка
                     if (score > max)//Если максимум меньше score
                     {
                         // score counts from 1, so the saved best is score-1. Its string form is
-                        // what line 70 parses on the next run.
+                        // what Game parses on the next run.
                         max = score - 1;//Максимум == score-1
-                        WriteAllText("bin/Score.txt", $"{max}");//Записываем новый максимум
+                        WriteAllText(file, $"{max}");//Записываем новый максимум
                     }
                     WriteLine("####################");//Пишем GAME OVER
                     WriteLine("#### GAME OVER #####");
@@ -260,7 +260,7 @@ namespace Змейка
             {
                 WriteLine("####################");
                 WriteLine("#### GAME LOOSE ####");
-                WriteLine($"### Ваш счёт: 0 ####");
+                WriteLine("### Ваш счёт: 0 ####");
                 Sleep(2500);
                 Clear();
                 if (OperatingSystem.IsWindows()) WindowWidth = 40;
